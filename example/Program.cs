@@ -8,7 +8,7 @@ using System;
 using UnityEngine;
 using SELSALIO.Apis.V1;
 
-static class Program
+public static class Program
 {
 	static void Main()
 	{
@@ -17,16 +17,7 @@ static class Program
 		LGServer.addAccount(3, "boris", 2, false);
 		LGServer.addAccount(4, "vera", 1, true);
 		LGServer.signIn(1);
-
-		GameObject root = new GameObject("UI Root");
-		UIRoot ui = root.AddComponent<UIRoot>();
-		ui.manualWidth = 1280;
-		ui.manualHeight = 720;
-		new GameObject("Common").AddComponent<UIPanel>().transform.parent = root.transform;
-		GameObject modal = new GameObject("Modal");
-		modal.AddComponent<UIPanel>().depth = 100;
-		modal.transform.parent = root.transform;
-		root.AddComponent<LGApplication>();
+		sceneRoot();
 
 		Host.frame(60);
 		print();
@@ -45,6 +36,21 @@ static class Program
 		}
 		if (Application.quitRequested)
 			Console.WriteLine("Application.Quit: the program ends");
+	}
+
+	/// <summary>Builds the scene's "UI Root" with its "Common" and "Modal" panels and adds LGApplication.</summary>
+	public static GameObject sceneRoot()
+	{
+		GameObject root = new GameObject("UI Root");
+		UIRoot ui = root.AddComponent<UIRoot>();
+		ui.manualWidth = 1280;
+		ui.manualHeight = 720;
+		new GameObject("Common").AddComponent<UIPanel>().transform.parent = root.transform;
+		GameObject modal = new GameObject("Modal");
+		modal.AddComponent<UIPanel>().depth = 100;
+		modal.transform.parent = root.transform;
+		root.AddComponent<LGApplication>();
+		return root;
 	}
 
 	static void print()

@@ -75,7 +75,8 @@ namespace SELSALIO.Common.Navigator
 
 		/// <summary>
 		/// Moves the scene by step, a share of the whole slide, from initPosition towards transToX.
-		/// Returns 0 while it moves, then 1 when an enter slide ends or 2 when a leave slide ends.
+		/// Returns 0 while it moves, then 2 when a leave slide ends (a leave set during an enter slide
+		/// wins) or 1 when an enter slide ends.
 		/// </summary>
 		public int changePosition(float step)
 		{
@@ -86,7 +87,7 @@ namespace SELSALIO.Common.Navigator
 			if (m_slide < 1)
 				return 0;
 			m_slide = 0;
-			return lvlstart ? 1 : 2;
+			return lvlleave ? 2 : 1;
 		}
 	}
 }
