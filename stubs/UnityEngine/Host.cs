@@ -60,6 +60,7 @@ namespace UnityEngine
 			foreach (GameObject g in roots())
 				g.destroy();
 			s_keys.Clear();
+			Resources.clear();
 			Time.time = 0;
 			Application.quitRequested = false;
 		}
@@ -105,6 +106,9 @@ namespace UnityEngine
 	{
 		static Dictionary<string, Object> s_assets = new Dictionary<string, Object>();
 		static Dictionary<string, Type> s_types;
+
+		/// <summary>Forgets the loaded assets, so a new run reads them from the files again.</summary>
+		internal static void clear() { s_assets.Clear(); }
 
 		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
 		public static Object Load(string path)
