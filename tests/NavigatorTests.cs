@@ -17,6 +17,7 @@ public class RecordingScene : LGNavigatorScene
 	public override void wakeTry() { calls.Add("wakeTry"); }
 	public override void appSleep() { calls.Add("appSleep"); }
 	public override void appWake() { calls.Add("appWake"); }
+	public override void enter() { calls.Add("enter"); base.enter(); }
 	public override void leave() { calls.Add("leave"); }
 	public override void willAppear() { calls.Add("willAppear"); }
 	public override void didAppear() { calls.Add("didAppear"); }
@@ -52,7 +53,9 @@ public class NavigatorTests
 		LGEvent.send(LGSession.eventWakeTry, null);
 		Host.pause(true);
 		Host.pause(false);
-		Assert.Equal(new[] { "sleep", "wake", "sleepTry", "wakeTry", "appSleep", "appWake" }, sc.calls);
+		TestHost.nav().sceneActiveAt(0);
+		Assert.Same(sc, TestHost.nav().sceneActiveTail());
+		Assert.Equal(new[] { "enter", "sleep", "wake", "sleepTry", "wakeTry", "appSleep", "appWake", "leave" }, sc.calls);
 	}
 
 	[Fact]
@@ -113,13 +116,20 @@ public class NavigatorTests
 		Host.frame(12);
 		Assert.Equal("LGSAppLoad", TestHost.stack());
 
+		TestHost.nav().sceneLoadWithoutAnim("LGSQuick");
+		Assert.Null(TestHost.nav().scenePopTo("Missing"));
+		Host.frame(12);
+		Assert.Equal("LGSAppLoad", TestHost.stack());
+
 		foreach (string s in new[] { "LGSLobby", "LGSQuick" })
 			TestHost.nav().sceneLoadWithoutAnim(s);
 		LGNavigatorScene pushed = TestHost.nav().scenePopToAndPush("LGSLobby", "LGSUserInfo", 7);
-		Assert.Equal(7, pushed.m_context);
 		Host.frame(12);
-		Assert.Equal("LGSAppLoad,LGSLobby", TestHost.stack());
-		Assert.True(TestHost.nav().sceneTail().gameObject.activeSelf);
+		Assert.Equal("LGSAppLoad,LGSLobby,LGSUserInfo", TestHost.stack());
+		Assert.Same(pushed, TestHost.nav().sceneTail());
+		Assert.Equal(7, pushed.m_context);
+		Assert.True(pushed.m_wasEnter && pushed.gameObject.activeSelf);
+		Assert.False(TestHost.nav().sceneAt(1).gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -220,6 +230,8 @@ public class NavigatorTests
 		Assert.Same(game, nav.sceneTail());
 		Assert.Null(nav.sceneAt(4));
 		Assert.Equal(2, nav.IndexOfScene(nav.sceneAt(2)));
+		Assert.Same(quick, nav.sceneActiveAt(1));
+		Assert.True(quick.m_wasEnter);
 
 		Assert.Same(lobby, nav.sceneActiveHead());
 		Assert.True(lobby.m_wasEnter);

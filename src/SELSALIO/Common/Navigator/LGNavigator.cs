@@ -553,7 +553,7 @@ namespace SELSALIO.Common.Navigator
                 if (adone)
                     break;
             }
-            if (sc == null)
+            if (scInd < 0)
                 return null;
 
             // Starting at Count - 2 keeps the tail; when the match is just below the tail nothing
@@ -582,7 +582,7 @@ namespace SELSALIO.Common.Navigator
                     break;
                 }
             }
-            if (sc == null)
+            if (scInd < 0)
                 return null;
 
             for (int i = m_scenes.Count - 2; i > scInd; i--)
@@ -620,28 +620,28 @@ namespace SELSALIO.Common.Navigator
         public LGNavigatorScene scenePopToAndPush(string name, string name2)
         {
             LGNavigatorScene sc = sceneLoadWithAnimForw(name2);
-            scenePopTo(name);
+            scenePopToPart(name);
             return sc;
         }
 
         public LGNavigatorScene scenePopToAndPush(string name, string name2, object context)
         {
             LGNavigatorScene sc = sceneLoadWithAnimForw(name2, context);
-            scenePopTo(name);
+            scenePopToPart(name);
             return sc;
         }
 
         public LGNavigatorScene scenePopToAndPush(string[] name, string name2)
         {
             LGNavigatorScene sc = sceneLoadWithAnimForw(name2);
-            scenePopTo(name);
+            scenePopToPart(name);
             return sc;
         }
 
         public LGNavigatorScene scenePopToAndPush(string[] name, string name2, object context)
         {
             LGNavigatorScene sc = sceneLoadWithAnimForw(name2,context);
-            scenePopTo(name);
+            scenePopToPart(name);
             return sc;
         }
 
@@ -711,7 +711,7 @@ namespace SELSALIO.Common.Navigator
         }
         /// <summary>
         /// Unhides the top scene, calls leave on the previous current scene and makes the top
-        /// current; whether enter runs depends on m_wasEnter.
+        /// current, calling enter only if it has not entered before.
         /// </summary>
         public LGNavigatorScene sceneActiveTail()
         {
@@ -726,13 +726,13 @@ namespace SELSALIO.Common.Navigator
                 }
 
                 currentscene = sc;
-                if (sc.m_wasEnter)
+                if (!sc.m_wasEnter)
                 {
                     sc.enter();
                 }
             }
 
-            return null;
+            return sc;
         }
         public LGNavigatorScene sceneActiveAt(int i)
         {
@@ -747,7 +747,7 @@ namespace SELSALIO.Common.Navigator
                 }
 
                 currentscene = sc;
-                if (sc.m_wasEnter)
+                if (!sc.m_wasEnter)
                 {
                     sc.enter();
                 }
