@@ -493,11 +493,12 @@ public class LGVContact : LGVObject
         
         else if (data.m_type == LGContactMessage.typeUserContactDel())
         {
-            // A removed contact loses its cell, and its history is cleared if it was the selected
-            // user.
+            // A removed contact loses its cell, and if it was the selected user its history is
+            // cleared and the selection dropped.
             delUser(data.m_sender);
             if (selectedUser == data.m_sender){
                 clearMessages();
+                selectedUser = null;
             }
         }
         

@@ -128,6 +128,7 @@ public class LGVImage : LGVSimpleImage
 			if(x%5 == 0)
 				yield return null;
 		}
+		Destroy(arImg);
 		
 		outImg.Apply();
 		yield return null;
@@ -187,6 +188,9 @@ public class LGVImage : LGVSimpleImage
 			if(a != null && a.width > 8 && a.height > 8)
 			{
 				Texture2D arImg = a as Texture2D;
+				// With no resize pending, m_rImg is the previous output, which nothing else holds.
+				if(!setImageStarted && m_rImg != null)
+					Destroy(m_rImg);
 				m_rImg = arImg;
 				m_rSize = outImgSize;
 				// Marks the work as pending, so OnEnable restarts it if the object is disabled

@@ -52,7 +52,7 @@ public class LGVImageAward : LGVImage
 		else
 		{
 			LGImage im = new LGImage();
-			im.fromHttp(url, onAvatarDownload);	
+			im.fromHttp(url, delegate(LGEvent e) { if(m_award == award) onAvatarDownload(e); });	
 		}
 	}
 	//-----------------------
@@ -60,8 +60,8 @@ public class LGVImageAward : LGVImage
 	{
 		LGFileImage gim = new LGFileImage();
 		gim.contentImageSet(ima.image());
-		// The save uses m_award, so it belongs to the award from the most recent request when the
-		// download finishes.
+		// Only the download of the most recent request gets here, so m_award is the award it was
+		// made for.
 		gim.save("awards/award_" + m_award.m_id.ToString() + ".png");
 
 		base.onAvatarDownloaded(ima);

@@ -52,7 +52,7 @@ public class LGVImagePresent : LGVImage
 		else
 		{
 			LGImage im = new LGImage();
-			im.fromHttp(url, onAvatarDownload);	
+			im.fromHttp(url, delegate(LGEvent e) { if(m_gift == gift) onAvatarDownload(e); });	
 		}
 	}
 	//-----------------------
@@ -60,8 +60,8 @@ public class LGVImagePresent : LGVImage
 	{
 		LGFileImage gim = new LGFileImage();
 		gim.contentImageSet(ima.image());
-		// The file name comes from m_gift, which holds whichever gift was requested last when the
-		// download completes.
+		// The file name comes from m_gift; a download that a later request replaced is dropped
+		// before this, so it is the gift this image was requested for.
 		gim.save("presents/gift_" + m_gift.m_id.ToString() + ".png");
 		base.onAvatarDownloaded(ima);
 	}

@@ -126,6 +126,12 @@ public class ContactTests
 		LGServer.removeContact(2);
 		Assert.Null(cell(c, 2));
 		Assert.Empty(history(c));
+		c.UpdateContact();
+		Assert.Equal(new[] { "gleb", "vera", "boris", "me" }, cells(c));
+		UIInput input = c.find<UIInput>("Input");
+		input.value = "lost";
+		input.Submit();
+		Assert.Empty(history(c));
 		LGServer.signOut();
 		Assert.Empty(cells(c));
 	}

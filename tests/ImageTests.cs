@@ -58,6 +58,18 @@ public class ImageTests
 	static bool shown(LGVObject v) { return v.find<UITexture>("AvatarTexture").gameObject.activeSelf; }
 	static bool loading(LGVObject v) { return v.find<LGVSpriteAnim>("LoadIcon").gameObject.activeSelf; }
 
+	/// <summary>Runs frames until the file is saved or about a second has passed.</summary>
+	static bool savedSoon(string file)
+	{
+		string path = Path.Combine(Application.persistentDataPath, file);
+		for (int i = 0; i < 200 && !File.Exists(path); i++)
+		{
+			Host.frame();
+			Thread.Sleep(5);
+		}
+		return File.Exists(path);
+	}
+
 	static LGVAwardCell awardCell()
 	{
 		GameObject go = NGUITools.AddChild(TestHost.widget().gameObject, Resources.Load<GameObject>(LGApplication.getPathToPrefab("LGVAwardCell")));
@@ -121,6 +133,11 @@ public class ImageTests
 			Assert.True(shown(second));
 			Assert.Equal(1, server.requests);
 			Assert.Equal(16, second.find<UITexture>("AvatarTexture").material.GetTexture("_MainTex").width);
+
+			second.awardDownloadfromHttp(new LGMAward { m_id = 7, m_icon = server.url + "icon.png" });
+			second.awardDownloadfromHttp(new LGMAward { m_id = 8 });
+			Assert.False(savedSoon("awards/award_8.png"));
+			Assert.False(shown(second));
 		}
 	}
 
@@ -137,6 +154,11 @@ public class ImageTests
 			cached.presentDownloadfromHttp(gift);
 			Assert.True(shown(cached));
 			Assert.Equal(1, server.requests);
+
+			cached.presentDownloadfromHttp(new LGMGift { m_id = 7, m_icon = server.url + "icon.png" });
+			cached.presentDownloadfromHttp(new LGMGift { m_id = 8 });
+			Assert.False(savedSoon("presents/gift_8.png"));
+			Assert.False(shown(cached));
 		}
 	}
 
@@ -208,6 +230,11 @@ public class ImageTests
 		Assert.Equal(1, result.GetPixel(0, 0).b, 3);
 		Assert.False(loading(image));
 		Assert.False(image.find<UISprite>("Default").gameObject.activeSelf);
+
+		image.setImage(tex, 32);
+		Host.frame(30);
+		Assert.Equal(32, image.find<UITexture>("AvatarTexture").mainTexture.width);
+		Assert.False((bool)result);
 	}
 
 	[Fact]

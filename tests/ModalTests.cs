@@ -36,6 +36,9 @@ public class ModalTests
 		Assert.Equal(0, mm.modalHideAll());
 		Assert.True(chat == null);
 		Assert.False(app.isBackButtonLock());
+		mm.modalShow("LGVExitGame", false);
+		Assert.Equal(0, mm.modalHide(typeof(LGVExitGame), false));
+		Assert.False(app.isBackButtonLock());
 	}
 
 	[Fact]
@@ -75,6 +78,10 @@ public class ModalTests
 		Assert.Equal("Leave?", exit.find<UILabel>("Title").text);
 		Assert.Equal("Yes!", exit.find<UILabel>("Yes").text);
 		Assert.Equal("Stay", exit.find<UILabel>("No").text);
+		LGVExitGame plain = (LGVExitGame)app.modalmanager().modalShow("LGVExitGame", false);
+		Host.frame();
+		Assert.Equal("Exit?", plain.find<UILabel>("Title").text);
+		Assert.Equal("No", plain.find<UILabel>("No").text);
 		exit.onButtonYesTouch();
 		Assert.Equal(0, app.modalmanager().modalCount());
 		Assert.Equal(0, LGServer.me);

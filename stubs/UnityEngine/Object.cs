@@ -32,6 +32,8 @@ namespace UnityEngine
 				((GameObject)o).destroy();
 			else if (o is Component && o)
 				((Component)o).gameObject.removeComponent((Component)o);
+			else if (o is Texture)
+				o.m_destroyed = true;
 		}
 		public static Object Instantiate(Object original)
 		{

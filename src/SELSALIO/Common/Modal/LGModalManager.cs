@@ -13,8 +13,8 @@ namespace SELSALIO.Common.Modal
 	public class LGModalManager : LGObjectUpdate
 	{
 		/// <summary>
-		/// Wait overlays in show order; modalWaitShow deactivates the entry at index 0 before
-		/// appending, and the non-forced hide removes index 0 and reactivates the next one.
+		/// Wait overlays in show order, only the newest active; modalWaitShow deactivates the newest
+		/// entry before appending, and the non-forced hide removes index 0 and activates the newest.
 		/// </summary>
 		List<LGVModal> m_modalsWait;
 		List<LGVModal> m_modals;
@@ -96,7 +96,7 @@ namespace SELSALIO.Common.Modal
 					NGUITools.Destroy(m_modals[i].gameObject.transform.parent.gameObject);
 					m_modals.RemoveAt(i);
 					if(!all)
-						return m_modals.Count;
+						break;
 				}
 			}
 			if(m_modals.Count==0 && m_modalsWait.Count==0){
@@ -158,7 +158,7 @@ namespace SELSALIO.Common.Modal
 			return null;
 		}
 		/// <summary>
-		/// force destroys every overlay; otherwise only the oldest goes and the next one is shown.
+		/// force destroys every overlay; otherwise only the oldest goes and the newest one is shown.
 		/// Returns how many overlays are left, e.g. 2 when three were open and force is false.
 		/// </summary>
 		public int modalWaitHide(bool force){
@@ -175,7 +175,7 @@ namespace SELSALIO.Common.Modal
 					NGUITools.Destroy(m.gameObject.transform.parent.gameObject);
 					m_modalsWait.RemoveAt(0);
 					if(m_modalsWait.Count>0){
-						m_modalsWait[0].gameObject.SetActive(true);
+						m_modalsWait[m_modalsWait.Count-1].gameObject.SetActive(true);
 					}else if(m_modals.Count==0){
 						LGApplication.app().unlockBackButton();
 					}
@@ -189,7 +189,7 @@ namespace SELSALIO.Common.Modal
 			LGVModal m = modalLoad("LGVWait");
 			((LGVModalWait)m).caption = name;
 			if(m_modalsWait.Count > 0){
-				m_modalsWait[0].gameObject.SetActive(false);
+				m_modalsWait[m_modalsWait.Count-1].gameObject.SetActive(false);
 			}
 			m_modalsWait.Add(m);
 			LGApplication.app().lockBackButton();

@@ -68,10 +68,14 @@ namespace SELSALIO.Common.Modal
 			m_buttonYes = find<UILabel>("Yes");
 			m_buttonNo = find<UILabel>("No");
 			m_title = find<UILabel>("Title");
-			// Re-applies captions stored by setters that ran before the labels were found.
-			setTitleCaption(m_titleCaption);
-			setButtonNoCaption(m_buttonNoCaption);
-			setButtonYesCaption(m_buttonYesCaption);
+			// Re-applies captions stored by setters that ran before the labels were found; a caption
+			// never set keeps the label's own text.
+			if(m_titleCaption != null)
+				setTitleCaption(m_titleCaption);
+			if(m_buttonNoCaption != null)
+				setButtonNoCaption(m_buttonNoCaption);
+			if(m_buttonYesCaption != null)
+				setButtonYesCaption(m_buttonYesCaption);
 		}
 		
 		public override void onUpdate(){
