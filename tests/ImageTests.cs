@@ -62,12 +62,7 @@ public class ImageTests
 	static bool savedSoon(string file)
 	{
 		string path = Path.Combine(Application.persistentDataPath, file);
-		for (int i = 0; i < 200 && !File.Exists(path); i++)
-		{
-			Host.frame();
-			Thread.Sleep(5);
-		}
-		return File.Exists(path);
+		return TestHost.poll(() => File.Exists(path), 200);
 	}
 
 	static LGVAwardCell awardCell()

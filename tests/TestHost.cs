@@ -51,12 +51,18 @@ static class TestHost
 	/// <summary>Runs frames until done holds, giving background downloads time to finish.</summary>
 	public static void until(Func<bool> done)
 	{
-		for (int i = 0; i < 500 && !done(); i++)
+		Assert.True(poll(done, 500));
+	}
+
+	/// <summary>Runs up to tries frames, a few milliseconds apart, while done does not hold; returns done.</summary>
+	public static bool poll(Func<bool> done, int tries)
+	{
+		for (int i = 0; i < tries && !done(); i++)
 		{
 			Host.frame();
 			Thread.Sleep(5);
 		}
-		Assert.True(done());
+		return done();
 	}
 
 	public static void escape(int frames = 1)
