@@ -95,7 +95,7 @@ public class LGVContact : LGVObject
         
         m_usersGrid.AddChild(go.transform);
         
-		LGVUser cont = (LGVUser)go.GetComponent<LGVUser>();
+		LGVUser cont = go.GetComponent<LGVUser>();
         cont.setUserButtonShortPressDelegate(onUserShortPress);
         cont.setUserButtonLongPressDelegate(onUserLongPress);
         cont.find<UISprite>("highlight").gameObject.SetActive(false);
@@ -117,7 +117,7 @@ public class LGVContact : LGVObject
     {
         UnityEngine.Object prefab = Resources.Load(LGApplication.getPathToPrefab(prefabName));
         GameObject go = NGUITools.AddChild(this.m_historyTable.gameObject, prefab as GameObject);
-        LGVContactMessage cont = (LGVContactMessage)go.GetComponent<LGVContactMessage>();
+        LGVContactMessage cont = go.GetComponent<LGVContactMessage>();
         
         cont.setMessage(mes);
         // Resizes the cell body to its label height before the table repositions, so rows get
@@ -187,7 +187,7 @@ public class LGVContact : LGVObject
         UnityEngine.Object prefab = Resources.Load(LGApplication.getPathToPrefab("LGVContact"));
         GameObject go = NGUITools.AddChild(parent.gameObject, prefab as GameObject);
         
-        LGVContact cont = (LGVContact)go.GetComponent<LGVContact>();
+        LGVContact cont = go.GetComponent<LGVContact>();
         
         UIWidget wi =go.GetComponent<UIWidget>();
         wi.width = parent.width;

@@ -93,7 +93,7 @@ public class LGVContactMessage : LGVObject
         }
         GameObject go = NGUITools.AddChild(parent.gameObject, prefab as GameObject);
         
-        LGVContactMessage cont = (LGVContactMessage)go.GetComponent<LGVContactMessage>();
+        LGVContactMessage cont = go.GetComponent<LGVContactMessage>();
         
         UIWidget wi =go.GetComponent<UIWidget>();
         wi.width = parent.width;

@@ -108,15 +108,14 @@ public class LGVImage : LGVSimpleImage
 		// Apply(true) also rebuilds mipmaps for the cropped texture.
 		arImg.Apply(true);
 		
-		int t_newsize = outImgSize;
-		Texture2D outImg = new Texture2D(t_newsize, t_newsize);
+		Texture2D outImg = new Texture2D(outImgSize, outImgSize);
 		Texture2D mask = Resources.Load<Texture2D>("Shaders/avatar_background111");
-		float t_fsize = 1.0f/t_newsize;
+		float t_fsize = 1.0f/outImgSize;
 		
 		yield return null;
-		for(int x = 0;x < t_newsize;x++)
+		for(int x = 0;x < outImgSize;x++)
 		{
-			for(int y = 0;y < t_newsize;y++)
+			for(int y = 0;y < outImgSize;y++)
 			{
 				// Both textures are sampled with the same normalized coordinates, so the crop and
 				// the mask are each stretched to the output size.
@@ -147,7 +146,7 @@ public class LGVImage : LGVSimpleImage
 			m_defava = find<UISprite>("Default");
 		}
 		m_ava.gameObject.SetActive(true);
-		m_ava.mainTexture = m_rImg as Texture;
+		m_ava.mainTexture = m_rImg;
 		m_defava.gameObject.SetActive(false);
 		removeIndicator();
 		setImageStarted = false;

@@ -47,14 +47,14 @@ namespace SELSALIO.Common.Modal
 		
 		public void setButtonYesCaption(string ttt){
 			m_buttonYesCaption = ttt;
-			// The cast uses Unity's object test, false for a missing or destroyed label, so before
-			// onStart only the stored caption changes.
-			if((bool)m_buttonYes)
+			// Unity's object test is false for a missing or destroyed label, so before onStart only
+			// the stored caption changes.
+			if(m_buttonYes)
 				m_buttonYes.text = m_buttonYesCaption;
 		}
 		public void setButtonNoCaption(string ttt){
 			m_buttonNoCaption = ttt;
-			if((bool)m_buttonNo)
+			if(m_buttonNo)
 				m_buttonNo.text = m_buttonNoCaption;
 		}
 		public void setTitleCaption(string ttt){

@@ -136,7 +136,7 @@ namespace SELSALIO.Common.Navigator
 
         public void sceneHide(LGNavigatorScene scene)
         {
-            if ((bool)scene)
+            if (scene)
                 scene.hide();
             else
                 LGApplication.log("<color=red>LGNavigator","sceneHide no scene</color>");
@@ -443,7 +443,7 @@ namespace SELSALIO.Common.Navigator
         /// </summary>
         public int scenePushHead(LGNavigatorScene scene)
         {
-            if ((bool)scene)
+            if (scene)
             {
                 m_scenes.Insert(0, scene);
                 scene.init(this);
@@ -455,7 +455,7 @@ namespace SELSALIO.Common.Navigator
 
         public int scenePushTail(LGNavigatorScene scene)
         {
-            if ((bool)scene)
+            if (scene)
             {
                 m_scenes.Add(scene);
                 scene.init(this);
@@ -467,7 +467,7 @@ namespace SELSALIO.Common.Navigator
 
         public int scenePushAt(LGNavigatorScene scene, int i)
         {
-            if ((bool)scene){
+            if (scene){
                 m_scenes.Insert(i, scene);
                 scene.init(this);
                 return m_scenes.IndexOf(scene);
@@ -482,7 +482,7 @@ namespace SELSALIO.Common.Navigator
         public LGNavigatorScene scenePopHead()
         {
             LGNavigatorScene sc = sceneHead();
-            if ((bool)sc)
+            if (sc)
             {
                 m_scenes.RemoveAt(0);
 
@@ -500,7 +500,7 @@ namespace SELSALIO.Common.Navigator
         public LGNavigatorScene scenePopTail()
         {
             LGNavigatorScene sc = sceneTail();
-            if ((bool)sc)
+            if (sc)
             {
                 sc.destroy();
 
@@ -515,7 +515,7 @@ namespace SELSALIO.Common.Navigator
         public LGNavigatorScene scenePopAt(int i)
         {
             LGNavigatorScene sc = sceneAt(i);
-            if ((bool)sc)
+            if (sc)
             {
                 sc.destroy();
                 m_scenes.RemoveAt(i);
@@ -689,7 +689,7 @@ namespace SELSALIO.Common.Navigator
         public LGNavigatorScene sceneActiveHead()
         {
             LGNavigatorScene sc = sceneHead();
-            if ((bool)sc)
+            if (sc)
             {
 
                 sc.unHide();
@@ -716,7 +716,7 @@ namespace SELSALIO.Common.Navigator
         public LGNavigatorScene sceneActiveTail()
         {
             LGNavigatorScene sc = sceneTail();
-            if ((bool)sc)
+            if (sc)
             {
 
                 sc.unHide();
@@ -737,7 +737,7 @@ namespace SELSALIO.Common.Navigator
         public LGNavigatorScene sceneActiveAt(int i)
         {
             LGNavigatorScene sc = sceneAt(i);
-            if ((bool)sc)
+            if (sc)
             {
 
                 sc.unHide();
