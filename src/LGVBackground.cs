@@ -62,12 +62,12 @@ public class LGVBackground : LGVObject
     /// </summary>
     public void color(Color color)
     {
-        int text = 10;
-        Texture2D texture = new Texture2D(text, text);
+        int size = 10;
+        Texture2D texture = new Texture2D(size, size);
         texture.filterMode = FilterMode.Point;
         
-        for ( int y = 0; y < text; y++) {
-            for ( int x = 0; x < text; x++) {
+        for ( int y = 0; y < size; y++) {
+            for ( int x = 0; x < size; x++) {
                 texture.SetPixel( x, y, color);
             }
         }

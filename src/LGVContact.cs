@@ -113,7 +113,7 @@ public class LGVContact : LGVObject
     /// Creates one message cell in the history table and wires its press delegates back to this
     /// view. It stretches the cell to the history area's width before the table is laid out again.
     /// </summary>
-    protected LGVContactMessage  m_instantiateMessage(string prefabName, LGContactMessage mes)
+    protected LGVContactMessage  instantiateMessage(string prefabName, LGContactMessage mes)
     {
         UnityEngine.Object prefab = Resources.Load(LGApplication.getPathToPrefab(prefabName));
         GameObject go = NGUITools.AddChild(this.m_historyTable.gameObject, prefab as GameObject);
@@ -144,12 +144,12 @@ public class LGVContact : LGVObject
     }
     protected LGVContactMessage contactUserMessageCell(LGContactMessage mes)
     {
-        return m_instantiateMessage("Contact/LGVContactUserMessageCell", mes);
+        return instantiateMessage("Contact/LGVContactUserMessageCell", mes);
     }
 
     protected LGVContactMessage contactMyMessageCell(LGContactMessage mes)
     {
-        return m_instantiateMessage("Contact/LGVContactMyMessageCell", mes);
+        return instantiateMessage("Contact/LGVContactMyMessageCell", mes);
     }
 
     /// <summary>
@@ -418,9 +418,9 @@ public class LGVContact : LGVObject
     /// ignored.
     /// </summary>
     void delUser (LGMUser user) {
-        LGVUser foo;
-        if (m_users.TryGetValue(user,  out foo)){
-            UnityEngine.Object.Destroy(foo.gameObject);
+        LGVUser cell;
+        if (m_users.TryGetValue(user,  out cell)){
+            UnityEngine.Object.Destroy(cell.gameObject);
             m_usersGrid.Reposition();
             m_usersGrid.repositionNow = true;
             m_users.Remove(user);

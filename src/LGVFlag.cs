@@ -39,7 +39,7 @@ public class LGVFlag : LGVObject
 	/// <summary>
 	/// Номер флага
 	/// </summary>
-	protected int m_nameFlag = 0;
+	protected int m_flagId = 0;
 
 
 	/// <summary>
@@ -86,7 +86,7 @@ public class LGVFlag : LGVObject
 				// setFlag call applies it later.
 				if(m_flag)
 				{
-					Texture2D tf = LGCommon.flagById(m_nameFlag) as Texture2D;
+					Texture2D tf = LGCommon.flagById(m_flagId) as Texture2D;
 					Texture2D tm = Resources.Load<Texture2D>(LGApplication.getPathToImg("flagmask/" + getMaskName(m_maskType)));
 					m_flag.mainTexture = applyMask(tf, tm);
 				}
@@ -178,7 +178,7 @@ public class LGVFlag : LGVObject
 	public void setFlag(int num)
 	{
 		// The number is kept so that onStart or a later mask change can rebuild the flag.
-		m_nameFlag = num;
+		m_flagId = num;
 		if(m_flag)
 		{
 			Texture2D tf = LGCommon.flagById(num) as Texture2D;
@@ -193,7 +193,7 @@ public class LGVFlag : LGVObject
 		// setters do nothing visible while their widgets are null.
 		m_flag = find<UITexture>("Flag");
 		m_ramka = find<UISprite>("Ramka");
-		setFlag(m_nameFlag);
+		setFlag(m_flagId);
 		setRamka(m_showRamka);
 	}
 }

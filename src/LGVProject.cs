@@ -22,7 +22,7 @@ public class LGVProject : LGVObject
 	/// <summary>
 	/// Id логотипа приложения
 	/// </summary>
-	protected int m_texname = 0;
+	protected int m_projectId = 0;
 
 	protected LGVProject() { }
 	//------------------------------
@@ -54,7 +54,7 @@ public class LGVProject : LGVObject
 	/// <param name="p">Номер логотипа приложения</param>
 	public void setProject(int p)
 	{
-		m_texname = p;
+		m_projectId = p;
 		// Before onStart m_tex is null, so only the number is stored; onStart applies it.
 		if(m_tex)
 		{
@@ -68,6 +68,6 @@ public class LGVProject : LGVObject
 	public override void onStart()
 	{
 		m_tex = find<UITexture>("ProjectImg");
-		setProject(m_texname);
+		setProject(m_projectId);
 	}
 }

@@ -45,22 +45,22 @@ namespace SELSALIO.Common.Modal
 			LGApplication.app().modalmanager().modalHide(gameObject.name);
 		}
 		
-		public void setButtonYesCaption(string ttt){
-			m_buttonYesCaption = ttt;
+		public void setButtonYesCaption(string caption){
+			m_buttonYesCaption = caption;
 			// Unity's object test is false for a missing or destroyed label, so before onStart only
 			// the stored caption changes.
 			if(m_buttonYes)
 				m_buttonYes.text = m_buttonYesCaption;
 		}
-		public void setButtonNoCaption(string ttt){
-			m_buttonNoCaption = ttt;
+		public void setButtonNoCaption(string caption){
+			m_buttonNoCaption = caption;
 			if(m_buttonNo)
 				m_buttonNo.text = m_buttonNoCaption;
 		}
-		public void setTitleCaption(string ttt){
-			m_titleCaption = ttt;
+		public void setTitleCaption(string caption){
+			m_titleCaption = caption;
 			if(m_title)
-				m_title.text = ttt;
+				m_title.text = caption;
 		}
 
 		public override void onStart(){

@@ -540,17 +540,17 @@ namespace SELSALIO.Common.Navigator
             for (int i = m_scenes.Count - 1; i >= 0; i--)
             {
                 sc = m_scenes[i];
-                bool adone = false;
+                bool found = false;
                 for (int j = 0; j < name.Length; j++)
                 {
                     if (sc.name.ToLower() == name[j].ToLower())
                     {
                         scInd = i;
-                        adone = true;
+                        found = true;
                         break;
                     }
                 }
-                if (adone)
+                if (found)
                     break;
             }
             if (scInd < 0)
